@@ -1,0 +1,14 @@
+using System.ServiceModel;
+
+namespace Rendario.Applications.xTUIServices
+{
+    [ServiceContract]
+    public interface IXtQuadUI
+    {
+        [OperationContract]
+        bool IsAvailable();
+
+        [OperationContract]
+        void SetQuad(int index);
+    }
+}
