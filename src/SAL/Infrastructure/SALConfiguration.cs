@@ -6,59 +6,6 @@ using System.Xml;
 
 namespace Rendario.Applications.SAL.Infrastructure
 {
-	#region Interface declarations
-
-	/// <summary>
-	/// The interface for the SAL configuration
-	/// </summary>
-	public interface ISALConfiguration
-	{
-		/// <summary>
-		/// Gets the connection settings
-		/// </summary>
-		ConnectionSettings ConnectionSettings { get; }
-		/// <summary>
-		/// Gets the beam settings collection
-		/// </summary>
-		IBeamSettingsCollection BeamSettingsCollection { get; }
-		/// <summary>
-		/// Gets the gas injection system settings
-		/// </summary>
-		GasInjectionSettings GasInjectionSettings { get; }
-		/// <summary>
-		/// Gets the stage positioning settings
-		/// </summary>
-		PositioningSettings PositioningSettings { get; }
-	}
-
-	/// <summary>
-	/// Interface to the settling times of a beam
-	/// </summary>
-	public interface IBeamSettings
-	{
-		/// <summary>
-		/// Gets the settling times of individual beam settings
-		/// </summary>
-		BeamSettlingTimes BeamSettlingTimes { get; }
-		/// <summary>
-		/// Gets the beam tilt angle
-		/// </summary>
-		double? BeamTiltAngle { get; }
-	}
-
-	/// <summary>
-	/// Interface to manage beam settings for multiple beams
-	/// </summary>
-	public interface IBeamSettingsCollection
-	{
-		/// <summary>
-		/// Gets beam settings for a specific beam type
-		/// </summary>
-		IBeamSettings this[Rendario.Common.Metadata.BeamType beamType] { get; }
-	}
-
-	#endregion // Interface declarations
-
 	#region Class definitions
 
 	#region SALConfiguration class
