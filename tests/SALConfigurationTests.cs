@@ -1,5 +1,6 @@
 using System.Configuration;
 using System.IO;
+using System.Xml;
 using Rendario.Applications.SAL;
 using Rendario.Applications.SAL.Infrastructure;
 using Rendario.Common.Metadata;
@@ -107,6 +108,29 @@ namespace Rendario.Applications.Tests
         public void InvalidConfigurationIsAConfigurationError(string content)
         {
             Assert.Throws<ConfigurationErrorsException>(() => Read(content));
+        }
+
+        [Fact]
+        public void CloneKeepsTheOriginalApart()
+        {
+            SALConfiguration original = ReadWhole();
+            SALConfiguration copy = (SALConfiguration)original.Clone();
+            XmlDocument other = new XmlDocument();
+            other.LoadXml("<SALConfiguration><Connection><ServerAddress>other</ServerAddress><LoginSettings><Login User='guest' Password='x' /></LoginSettings></Connection>" +
+                "<GasInjection><GIS NeedleInsertDelayTime='9' NeedleRetractDelayTime='9' MaximumTemperatureSettlingTime='9' /><MGIS RetractTimeout='9' /></GasInjection>" +
+                "<Positioning MotionStabilizeDelayTime='9'><StageAxesSettlingTimes /></Positioning></SALConfiguration>");
+
+            copy.Deserialize(other.DocumentElement);
+
+            Assert.Equal(9, copy.GasInjectionSettings.GisSettings.NeedleInsertDelayTime);
+            Assert.Equal("sal-server", original.ConnectionSettings.ServerAddress);
+            Assert.Equal(2, original.ConnectionSettings.LoginSettings.Count);
+            Assert.Equal(0.0, original.BeamSettingsCollection[BeamType.Electron].BeamTiltAngle);
+            Assert.Equal(2.5, original.GasInjectionSettings.GisSettings.NeedleInsertDelayTime);
+            Assert.False(original.GasInjectionSettings.GisSettings.IsMaximumTemperatureSettlingTimeSet);
+            Assert.False(original.GasInjectionSettings.MultiGISSettings.IsRetractTimeoutSet);
+            Assert.Equal(0.5, original.PositioningSettings.MotionStabilizeDelayTime);
+            Assert.NotNull(original.PositioningSettings.StageAxesSettlingTimes.GetStageAxisSettlingTimes(StageAxisMask.AT));
         }
 
         [Fact]

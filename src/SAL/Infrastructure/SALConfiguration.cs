@@ -147,8 +147,8 @@ namespace Rendario.Applications.SAL.Infrastructure
 		private ConnectionSettings connectionSettings = new ConnectionSettings();
 		private BeamSettingsCollection beamSettingsCollection = new BeamSettingsCollection();
         
-		private readonly GasInjectionSettings gasInjectionSettings = new GasInjectionSettings();
-		private readonly PositioningSettings positioningSettings = new PositioningSettings();
+		private GasInjectionSettings gasInjectionSettings = new GasInjectionSettings();
+		private PositioningSettings positioningSettings = new PositioningSettings();
 
 		#endregion // Private members
 
@@ -197,12 +197,12 @@ namespace Rendario.Applications.SAL.Infrastructure
 		/// <returns>Cloned instance</returns>
         public object Clone()
         {
-            // Gas injection and positioning settings are not cloned; the copy shares them with the
-            // original.
             SALConfiguration copy = (SALConfiguration) MemberwiseClone();
 
             copy.connectionSettings = (ConnectionSettings)connectionSettings.Clone();
             copy.beamSettingsCollection = (BeamSettingsCollection)beamSettingsCollection.Clone();
+            copy.gasInjectionSettings = (GasInjectionSettings)gasInjectionSettings.Clone();
+            copy.positioningSettings = (PositioningSettings)positioningSettings.Clone();
             return copy;
         }
         #endregion // IDeserialize Members
