@@ -19,8 +19,8 @@ namespace Rendario.Applications.xTUIServices
             Rendario.Applications.SAL.Infrastructure.ISALConfiguration salConfiguration = ConfigurationManager.GetSection("SALConfiguration")
                 as Rendario.Applications.SAL.Infrastructure.ISALConfiguration;
 
-            // When the section is present its server address is used as is, even if empty; the
-            // "localhost" default applies only when the section is absent.
+            // When the section is present its server address is used, else the appSettings one; the
+            // "localhost" default applies whenever the address found is empty.
             if (salConfiguration != null)
             {
                 this.rmmPC = salConfiguration.ConnectionSettings.ServerAddress;
@@ -28,10 +28,10 @@ namespace Rendario.Applications.xTUIServices
             else
             {
                 rmmPC = ConfigurationManager.AppSettings.Get("RemoteOperatorAssistanceMachine");
-                if (string.IsNullOrEmpty(rmmPC))
-                {
-                    this.rmmPC = "localhost";
-                }
+            }
+            if (string.IsNullOrEmpty(rmmPC))
+            {
+                this.rmmPC = "localhost";
             }
             // The port is read as text and never parsed, so a non-numeric value still ends up in
             // the URL.
