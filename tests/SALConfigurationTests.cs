@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Xml;
@@ -57,8 +58,11 @@ namespace Rendario.Applications.Tests
             SALConfiguration configuration = ReadWhole();
 
             Assert.Equal("sal-server", configuration.ConnectionSettings.ServerAddress);
-            Assert.Equal(new[] { "operator", "service" }, new[] { configuration.ConnectionSettings.LoginSettings[0].Name, configuration.ConnectionSettings.LoginSettings[1].Name });
-            Assert.Equal("svc-secret", configuration.ConnectionSettings.LoginSettings[1].EncryptedPassword);
+            IList<LoginSetting> logins = configuration.ConnectionSettings.LoginSettings;
+            Assert.Equal(2, logins.Count);
+            Assert.Equal("operator", logins[0].Name);
+            Assert.Equal("service", logins[1].Name);
+            Assert.Equal("svc-secret", logins[1].EncryptedPassword);
 
             IBeamSettings electron = configuration.BeamSettingsCollection[BeamType.Electron];
             Assert.Equal(BeamType.Electron, electron.BeamType);
