@@ -137,12 +137,22 @@ namespace Rendario.Applications.Tests
         }
 
         [Fact]
-        public void SecondRequestWhileOneIsInProgressIsRefused()
+        public void RequestsWhileOneIsInProgressAreRefusedAndTheOpenOneEndsNormally()
         {
+            bool featureFindRaised = false;
+            form.OnAskForFeatureFindArrive += (appName, beamIndex) => featureFindRaised = true;
+            bool success;
+
             application.StartAskForPointProcessAsync("Lamella", 0, 1);
 
             Exception refusal = Assert.Throws<Exception>(() => application.StartAskForRegionOfIntrestProcessAsync("Lamella", 0, 1));
             Assert.Equal("User Assistance Process in progress.", refusal.Message);
+            Assert.Throws<Exception>(() => application.StartFeatureFindProcessAsync("Lamella", 0));
+            Assert.False(featureFindRaised);
+
+            form.SetAskForPointLocation(new double[,] { { 5, 6 } });
+            Assert.Equal(new double[,] { { 5, 6 } }, application.GetAskForPointOutputLocation(out success));
+            Assert.True(success);
         }
 
         [Fact]

@@ -117,11 +117,11 @@ namespace Rendario.Applications.xTUIServices
         /// <param name="success">if the operator assitance is successful.</param>
         public void StartFeatureFindProcessSync(string appName, UInt16 beamindex, out double x,out double y, out bool success)
         {
+            // A start refused because another request is open leaves that request's flag set.
+            bool refused = UserAssistanceInProgress;
             try
             {
-                // A start while another request is open throws, and the catch below then clears
-                // the flag, so the open request loses its guard.
-                if (!UserAssistanceInProgress)
+                if (!refused)
                 {
                     UserAssistanceInProgress = true;
 
@@ -158,13 +158,10 @@ namespace Rendario.Applications.xTUIServices
                 }
                 else
                 {
-                    // The rejected call clears the flag of the request already in progress.
-                    UserAssistanceInProgress = false;
-
                     throw new Exception("User Assistance Process in progress.");
                 }
             }
-            catch (Exception)
+            catch (Exception) when (!refused)
             {
                 UserAssistanceInProgress = false;
 
@@ -183,9 +180,10 @@ namespace Rendario.Applications.xTUIServices
         /// <param name="beamindex">Beam Index</param>
         public void StartFeatureFindProcessAsync(string appName, UInt16 beamindex )
         {
+            bool refused = UserAssistanceInProgress;
             try
             {
-                if (!UserAssistanceInProgress)
+                if (!refused)
                 {
                     System.Diagnostics.Trace.Write("StartFeatureFindProcessAsync started.");
 
@@ -214,7 +212,7 @@ namespace Rendario.Applications.xTUIServices
                     throw new Exception("User Assistance Process in progress.");
                 }
             }
-            catch (Exception)
+            catch (Exception) when (!refused)
             {
                 UserAssistanceInProgress = false;
 
@@ -299,9 +297,10 @@ namespace Rendario.Applications.xTUIServices
         /// <param name="beamindex"></param>
         public void StartAskForPointProcessAsync(string appName, UInt16 beamindex,UInt16 pts)
         {
+            bool refused = UserAssistanceInProgress;
             try
             {
-                if (!UserAssistanceInProgress)
+                if (!refused)
                 {
                     System.Diagnostics.Trace.Write("StartAskForPointProcessAsync started.");
 
@@ -330,7 +329,7 @@ namespace Rendario.Applications.xTUIServices
                     throw new Exception("User Assistance Process in progress.");
                 }
             }
-            catch (Exception)
+            catch (Exception) when (!refused)
             {
                 UserAssistanceInProgress = false;
 
@@ -413,9 +412,10 @@ namespace Rendario.Applications.xTUIServices
         /// <param name="beamindex"></param>
         public void StartAskForRegionOfIntrestProcessAsync(string appName, UInt16 beamindex, UInt16 rects)
         {
+            bool refused = UserAssistanceInProgress;
             try
             {
-                if (!UserAssistanceInProgress)
+                if (!refused)
                 {
                     System.Diagnostics.Trace.Write("StartAskForRegionOfIntrestProcessAsync started.");
 
@@ -444,7 +444,7 @@ namespace Rendario.Applications.xTUIServices
                     throw new Exception("User Assistance Process in progress.");
                 }
             }
-            catch (Exception)
+            catch (Exception) when (!refused)
             {
                 UserAssistanceInProgress = false;
 
