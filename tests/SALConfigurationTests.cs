@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Configuration;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using System.Xml;
 using Rendario.Applications.SAL;
 using Rendario.Applications.SAL.Infrastructure;
@@ -12,7 +14,7 @@ namespace Rendario.Applications.Tests
     public class SALConfigurationTests
     {
         const string Connection = "<Connection><ServerAddress>sal-server</ServerAddress><LoginSettings>" +
-            "<Login User='operator' Password='op-secret' /><Login User='service' Password='svc-secret' /></LoginSettings></Connection>";
+            "<Login User='operator' Password='op-secret' /><!-- service login --><Login User='service' Password='svc-secret' /></LoginSettings></Connection>";
         const string Beams = "<BeamSettingsGroup><BeamSettings BeamType='Electron'><SettlingTimes>" +
             "<HighVoltageSettlingTimes DefaultSettlingTime='100'><SettlingTime FromValue='1000' ToValue='30000' SettlingTime='500' /></HighVoltageSettlingTimes>" +
             "<BeamCurrentSettlingTimes DefaultSettlingTime='50'><SettlingTime FromValue='1' ToValue='10' SettlingTime='200' /></BeamCurrentSettlingTimes>" +
@@ -99,6 +101,30 @@ namespace Rendario.Applications.Tests
             Assert.Equal(52.0, configuration.BeamSettingsCollection[BeamType.Ion].BeamTiltAngle);
             Assert.Null(configuration.BeamSettingsCollection[BeamType.Electron]);
             Assert.Equal(0.25, configuration.PositioningSettings.MotionStabilizeDelayTime);
+        }
+
+        [Fact]
+        public void DecimalsAreReadWithADotUnderACommaCulture()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                SALConfiguration configuration = Read("<SALConfiguration><BeamSettingsGroup><BeamSettings BeamType='Ion'><SettlingTimes>" +
+                    "<BeamCurrentSettlingTimes DefaultSettlingTime='0.5'><SettlingTime FromValue='0.1' ToValue='1.5' SettlingTime='2.5' /></BeamCurrentSettlingTimes>" +
+                    "</SettlingTimes><BeamTiltAngle>52.5</BeamTiltAngle></BeamSettings></BeamSettingsGroup>" + Gas + "</SALConfiguration>");
+
+                IBeamSettings ion = configuration.BeamSettingsCollection[BeamType.Ion];
+                Assert.Equal(52.5, ion.BeamTiltAngle);
+                Assert.Equal(2.5, ion.BeamSettlingTimes.BeamCurrentSettlingTimes.GetSettlingTime(0.1, 1.5));
+                Assert.Equal(0.5, ion.BeamSettlingTimes.BeamCurrentSettlingTimes.GetSettlingTime(5, 6));
+                Assert.Equal(2.5, configuration.GasInjectionSettings.GisSettings.NeedleInsertDelayTime);
+                Assert.Equal(1.5, configuration.GasInjectionSettings.GisSettings.NeedleRetractDelayTime);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Theory]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Configuration;
+using System.Globalization;
 using System.Xml;
 
 namespace Rendario.Applications.SAL.Infrastructure
@@ -256,8 +257,11 @@ namespace Rendario.Applications.SAL.Infrastructure
 		{
 			foreach (XmlNode loginNode in node.ChildNodes)
 			{
-				// Any child other than Login, including XML comments, which report the name
-				// "#comment", rejects the whole settings group.
+				// XML comments are skipped; any other child than Login rejects the whole settings group.
+				if (loginNode.NodeType == XmlNodeType.Comment)
+				{
+					continue;
+				}
 				if (loginNode.Name != "Login")
 				{
 					throw new ConfigurationErrorsException("Invalid login settings");
@@ -524,7 +528,7 @@ namespace Rendario.Applications.SAL.Infrastructure
 					case "BeamTiltAngle":
 					    try
 					    {
-					        beamTiltAngle = Convert.ToDouble(rootNode.InnerText);
+					        beamTiltAngle = Convert.ToDouble(rootNode.InnerText, CultureInfo.InvariantCulture);
 					    }
 					    catch (Exception exc)
 					    {
@@ -846,11 +850,11 @@ namespace Rendario.Applications.SAL.Infrastructure
 				// A missing mandatory attribute gives null and throws, which is reported as
 				// invalid settings for this item.
 				string value = node.Attributes[item].InnerText;
-				needleInsertDelayTime = Convert.ToDouble(value);
+				needleInsertDelayTime = Convert.ToDouble(value, CultureInfo.InvariantCulture);
 							
 				item = "NeedleRetractDelayTime";
 				value = node.Attributes[item].InnerText;
-				needleRetractDelayTime = Convert.ToDouble(value);
+				needleRetractDelayTime = Convert.ToDouble(value, CultureInfo.InvariantCulture);
 				
 				// Parse optional setpoints and assign defaults if they haven't been configured
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Configuration;
+using System.Globalization;
 using System.Xml;
 
 namespace Rendario.Applications.SAL.Infrastructure
@@ -44,10 +45,10 @@ namespace Rendario.Applications.SAL.Infrastructure
         /// Used for setting the tolerance. The logic is the following (ex: FromTolerance=0.1, ToTolerance=0.2,
         /// Range From, To in Range[X,Y]:
         /// 
-        /// X0 = X - X*FromTolerance;
-        /// X1 = X + X*FromTolerance
-        /// Y0 = Y - Y*ToTolerance;
-        /// Y1 = Y + Y*ToTolerance;
+        /// X0 = X - |X|*FromTolerance;
+        /// X1 = X + |X|*FromTolerance
+        /// Y0 = Y - |Y|*ToTolerance;
+        /// Y1 = Y + |Y|*ToTolerance;
         /// 
         /// Then when getting time check:
         /// 
@@ -101,10 +102,10 @@ namespace Rendario.Applications.SAL.Infrastructure
                 // from must match exactly.
                 if (relativeFromValueTolerance > 0.0)
                 {
-                    // With FirstValue 100 and tolerance 0.1 the window is 90 to 110. For a
-                    // negative FirstValue the bounds swap and the window is empty.
-                    fromValueWithMinTolerance = (1.0-relativeFromValueTolerance)*valuesWithSettlingTime.FirstValue;
-                    fromValueWithMaxTolerance = (1.0+relativeFromValueTolerance) * valuesWithSettlingTime.FirstValue;
+                    // With FirstValue 100 and tolerance 0.1 the window is 90 to 110, and with
+                    // FirstValue -100 it is -110 to -90.
+                    fromValueWithMinTolerance = valuesWithSettlingTime.FirstValue - relativeFromValueTolerance * Math.Abs(valuesWithSettlingTime.FirstValue);
+                    fromValueWithMaxTolerance = valuesWithSettlingTime.FirstValue + relativeFromValueTolerance * Math.Abs(valuesWithSettlingTime.FirstValue);
                 }
                 else
                 {
@@ -116,8 +117,8 @@ namespace Rendario.Applications.SAL.Infrastructure
                 if (relativeToValueTolerance > 0.0)
                 {
                     // With SecondValue 200 and tolerance 0.2 the window is 160 to 240.
-                    toValueWithMinTolerance = (1.0 - relativeToValueTolerance) * valuesWithSettlingTime.SecondValue;
-                    toValueWithMaxTolerance = (1.0+relativeToValueTolerance)*valuesWithSettlingTime.SecondValue;
+                    toValueWithMinTolerance = valuesWithSettlingTime.SecondValue - relativeToValueTolerance * Math.Abs(valuesWithSettlingTime.SecondValue);
+                    toValueWithMaxTolerance = valuesWithSettlingTime.SecondValue + relativeToValueTolerance * Math.Abs(valuesWithSettlingTime.SecondValue);
                 }
                 else
                 {
@@ -154,7 +155,7 @@ namespace Rendario.Applications.SAL.Infrastructure
             try
             {
                 string innerText = node.Attributes["DefaultSettlingTime"].InnerText;
-                defaultSettlingTime = Convert.ToDouble(innerText);
+                defaultSettlingTime = Convert.ToDouble(innerText, CultureInfo.InvariantCulture);
             }
             catch (Exception ex)
             {

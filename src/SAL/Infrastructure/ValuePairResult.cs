@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.Globalization;
 using System.Xml;
 
 namespace Rendario.Applications.SAL.Infrastructure
@@ -98,8 +99,8 @@ namespace Rendario.Applications.SAL.Infrastructure
                 // A missing attribute makes the indexer return null, and the resulting exception
                 // is wrapped together with the attribute name.
                 string innerText = node.Attributes[firstFieldName].InnerText;
-                // Parsing uses the current culture.
-                firstValue = Convert.ToDouble(innerText);
+                // Parsing uses the invariant culture, so a dot is the decimal separator.
+                firstValue = Convert.ToDouble(innerText, CultureInfo.InvariantCulture);
             }
             catch (Exception ex)
             {
@@ -109,7 +110,7 @@ namespace Rendario.Applications.SAL.Infrastructure
             try
             {
                 string innerText = node.Attributes[secondFieldName].InnerText;
-                secondValue = Convert.ToDouble(innerText);
+                secondValue = Convert.ToDouble(innerText, CultureInfo.InvariantCulture);
             }
             catch (Exception ex)
             {
@@ -119,7 +120,7 @@ namespace Rendario.Applications.SAL.Infrastructure
             try
             {
                 string innerText = node.Attributes[resultFieldName].InnerText;
-                resultValue = Convert.ToDouble(innerText);
+                resultValue = Convert.ToDouble(innerText, CultureInfo.InvariantCulture);
             }
             catch (Exception ex)
             {
