@@ -39,9 +39,14 @@ namespace Rendario.Applications.Tests
         }
 
         [Fact]
-        public void HelperDefaultsToLocalhostWhenTheSectionHasNoServerAddress()
+        public void HelperDefaultsToLocalhostAndFollowsTheHostAndPortSetLater()
         {
             Assert.Equal("tcp://localhost:50351/ManualMatchRemoteType", helper.GetConnectingString());
+
+            ManualMatchRemoteObjectConnectionHelper moved = new ManualMatchRemoteObjectConnectionHelper();
+            moved.ManualMatchRemoteObjectPC = "form-pc";
+            moved.ManualMatchRemoteObjectPCPort = "6000";
+            Assert.Equal("tcp://form-pc:6000/ManualMatchRemoteType", moved.GetConnectingString());
         }
 
         [Fact]

@@ -62,6 +62,8 @@ namespace Rendario.Applications.xTUIServices
         /// <returns></returns>
         public string GetConnectingString()
         {
+            // Built again here so that a host or port set after construction is used.
+            this.connectingString = "tcp://" + this.rmmPC + ":" + this.rmmPort + "/ManualMatchRemoteType";
             return this.connectingString;
         }
 
