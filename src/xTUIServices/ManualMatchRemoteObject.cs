@@ -1,9 +1,4 @@
 using System;
-
-using System.Linq;
-
-
-using System.Diagnostics;
 using System.Threading;
 
 namespace Rendario.Applications.xTUIServices
@@ -313,8 +308,7 @@ namespace Rendario.Applications.xTUIServices
                     {
                         // The count is stored only when a handler exists; without one it stays -1.
                         this.noOfPts = pts;
-                             OnAskForPointRequestArrive(appName, beamindex,pts);
-                       
+                        OnAskForPointRequestArrive(appName, beamindex, pts);
                     }
                     else // the form is not ready!
                     {

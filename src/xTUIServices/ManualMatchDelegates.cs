@@ -1,5 +1,3 @@
-using System.ServiceModel;
-
 namespace Rendario.Applications.xTUIServices
 {
     /// <summary>
