@@ -370,20 +370,20 @@ namespace Rendario.Applications.SAL.Infrastructure
 
 		#endregion // Members
 
-		#region IBeamSettigns Members
+		#region IBeamSettingsCollection Members
 
 		public IBeamSettings this[Rendario.Common.Metadata.BeamType beamType]
 		{
 			get
 			{
-				BeamSettings iterBeamSetting;
+				BeamSettings beamSetting;
 
 				// An unconfigured beam type gives null rather than an exception.
-				return beamSettingsListCollection.TryGetValue(beamType, out iterBeamSetting) ? iterBeamSetting : null;
+				return beamSettingsListCollection.TryGetValue(beamType, out beamSetting) ? beamSetting : null;
 			}
 		}
 
-		#endregion // IBeamSettigns Members
+		#endregion // IBeamSettingsCollection Members
 
 		#region IDeserialize Members
 
@@ -409,7 +409,7 @@ namespace Rendario.Applications.SAL.Infrastructure
 						catch (Exception exc)
 						{
 							string message = string.Format("BeamSettings for beam type '{0}' double defined",
-								beamSetting.BeamType.ToString());
+								beamSetting.BeamType);
 						    
 							throw new ConfigurationErrorsException(message, exc);
 						}
@@ -426,8 +426,7 @@ namespace Rendario.Applications.SAL.Infrastructure
 				new Dictionary<Rendario.Common.Metadata.BeamType, BeamSettings>(beamSettingsListCollection.Count);
 			foreach (KeyValuePair<Rendario.Common.Metadata.BeamType, BeamSettings> pair in this.beamSettingsListCollection)
 			{
-				BeamSettings copyBeamSettings = (BeamSettings)pair.Value.Clone();
-				myBeamSettingsListCollection.Add(pair.Key, copyBeamSettings);
+				myBeamSettingsListCollection.Add(pair.Key, (BeamSettings)pair.Value.Clone());
 			}
 
             copy.beamSettingsListCollection = myBeamSettingsListCollection;
@@ -901,8 +900,7 @@ namespace Rendario.Applications.SAL.Infrastructure
         public object Clone()
         {
             // A shallow copy: gisOffsets is shared between the original and the copy.
-            GisSettings copy = (GisSettings) MemberwiseClone();
-            return copy;
+            return MemberwiseClone();
         }
 		#endregion // IDeserialize Members
 	}
@@ -922,7 +920,7 @@ namespace Rendario.Applications.SAL.Infrastructure
 	public class MultiGisSettings : IDeserialize, ICloneable
 	{
 		private uint heatCoolTimeout;
-		private bool isMultiGISHeatCoolTimeoutSet = false;
+		private bool isHeatCoolTimeoutSet = false;
 
 		private uint injectTimeout;
 		private bool isInjectTimeoutSet = false;
@@ -946,7 +944,7 @@ namespace Rendario.Applications.SAL.Infrastructure
 		/// </summary>
 		public bool IsHeatCoolTimeoutSet
 		{
-			get { return isMultiGISHeatCoolTimeoutSet; }
+			get { return isHeatCoolTimeoutSet; }
 		}
 
 		/// <summary>
@@ -1018,7 +1016,7 @@ namespace Rendario.Applications.SAL.Infrastructure
 				{
 					string value = attribute.InnerText;
 					heatCoolTimeout = Convert.ToUInt32(value);
-					isMultiGISHeatCoolTimeoutSet = true;
+					isHeatCoolTimeoutSet = true;
 				}
 
 				item = "InjectTimeout";
@@ -1061,8 +1059,7 @@ namespace Rendario.Applications.SAL.Infrastructure
 
         public object Clone()
         {
-            MultiGisSettings copy = (MultiGisSettings) MemberwiseClone();
-            return copy;
+            return MemberwiseClone();
         }
         #endregion // IDeserialize Members
 	}
@@ -1258,8 +1255,7 @@ namespace Rendario.Applications.SAL.Infrastructure
 
         public object Clone()
         {
-            LoginSetting copy = (LoginSetting)MemberwiseClone();
-            return copy;
+            return MemberwiseClone();
         }
     }
     #endregion //class LoginSetting : ICloneable

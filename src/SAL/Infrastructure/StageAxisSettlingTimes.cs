@@ -44,8 +44,8 @@ namespace Rendario.Applications.SAL.Infrastructure
 
         #region IDeserialize Members
 
-        public void Deserialize(XmlNode node, string rangeElementName, string minValueElementName, string maxValueElementName, 
-            string settlingTimeElementName)
+        public void Deserialize(XmlNode node, string rangeElementName, string minValueAttributeName, string maxValueAttributeName, 
+            string settlingTimeAttributeName)
         {
             try
             {
@@ -56,8 +56,7 @@ namespace Rendario.Applications.SAL.Infrastructure
             }
             catch (Exception ex)
             {
-                string msg = String.Format("Invalid 'DefaultSettlingTime' value");
-                throw new ConfigurationErrorsException(msg, ex);
+                throw new ConfigurationErrorsException("Invalid 'DefaultSettlingTime' value", ex);
             }
 
             // Child elements with other names are skipped without error.
@@ -66,7 +65,7 @@ namespace Rendario.Applications.SAL.Infrastructure
                 if (child.Name == rangeElementName)
                 {
                     ValuePairResult settlingTimeRange = new ValuePairResult();
-                    settlingTimeRange.Deserialize(child, minValueElementName, maxValueElementName, settlingTimeElementName);
+                    settlingTimeRange.Deserialize(child, minValueAttributeName, maxValueAttributeName, settlingTimeAttributeName);
                     settlingTimeRanges.Add(settlingTimeRange);
                 }
             }
@@ -84,8 +83,7 @@ namespace Rendario.Applications.SAL.Infrastructure
             List<ValuePairResult> newSettlingTimeRanges = new List<ValuePairResult>();
             foreach (ValuePairResult original in settlingTimeRanges)
             {
-                ValuePairResult clone = (ValuePairResult)original.Clone();
-                newSettlingTimeRanges.Add(clone);
+                newSettlingTimeRanges.Add((ValuePairResult)original.Clone());
             }
 
             result.settlingTimeRanges = newSettlingTimeRanges;

@@ -19,8 +19,8 @@ namespace Rendario.Applications.SAL.Infrastructure
 
         /// <summary>
         /// A list of value pairs which contains setting times
-        /// for the value transition (ValuePairWithSettlingTime.FirstValue
-        /// and ValuePairWithSettlingTime.SecondValue). The time ranges must be ordered
+        /// for the value transition (ValuePairResult.FirstValue
+        /// and ValuePairResult.SecondValue). The time ranges must be ordered
         /// and must not overlap.
         /// </summary>
         private List<ValuePairResult> settlingTimes = new List<ValuePairResult>();
@@ -170,9 +170,9 @@ namespace Rendario.Applications.SAL.Infrastructure
                 {
                     case "SettlingTime":
                         {
-                            ValuePairResult settlingTimes = new ValuePairResult();
-                            settlingTimes.Deserialize(child, "FromValue", "ToValue", "SettlingTime");
-                            this.settlingTimes.Add(settlingTimes);
+                            ValuePairResult settlingTime = new ValuePairResult();
+                            settlingTime.Deserialize(child, "FromValue", "ToValue", "SettlingTime");
+                            this.settlingTimes.Add(settlingTime);
                             break;
                         }
                 }

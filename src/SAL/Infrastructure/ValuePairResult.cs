@@ -84,8 +84,7 @@ namespace Rendario.Applications.SAL.Infrastructure
         public object Clone()
         {
             // A shallow copy is enough because every field is a double.
-            ValuePairResult result = (ValuePairResult)MemberwiseClone();
-            return result;
+            return MemberwiseClone();
         }
 
         #endregion ICloneable Members
